@@ -37,6 +37,9 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
                 {
                     error = null;
                     FileInfo currentFileInfo = new FileInfo(fileName);
+                    // FileInfo reads its times lazily; refreshing now fixes the write time that
+                    // this key keeps if it is cached below.
+                    currentFileInfo.Refresh();
                     for (int i = 0; i < mCachedDatabases.Count; i++)
                     {
                         // Keys are FileInfo objects, so lookup compares full paths rather than

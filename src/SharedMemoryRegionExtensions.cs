@@ -128,9 +128,9 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
         {
             if (sharedMemoryRegion.BooleanCount > 0)
             {
-                // This uses integer division with no rounding up. For example, 70 booleans give 0
-                // + 70 / 64 = page 1.
-                return sharedMemoryRegion.GetBooleanMinimumPage() + (sharedMemoryRegion.BooleanCount / BooleanBitsPerPage);
+                // Subtracting one turns the page count into the index of the last page. For
+                // example, 64 booleans fill page 0 and 70 booleans end on page 1.
+                return sharedMemoryRegion.GetBooleanMinimumPage() + ((int)(Math.Ceiling(sharedMemoryRegion.BooleanCount / (double)BooleanBitsPerPage) - 1));
             }
             return -1;
         }
