@@ -169,12 +169,11 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
                 return mDataItems[index];
             }
 
-            // The replaced item is not unsubscribed, so its edits still trigger recomputation
-            // here.
             set
             {
                 lock (mSyncRoot)
                 {
+                    mDataItems[index].DataChanged -= OnDataChanged;
                     value.DataChanged += OnDataChanged;
                     mDataItems[index] = value;
                 }
@@ -195,10 +194,6 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
             UpdateIndicies();
         }
 
-        /// <summary>
-        /// Unlike the other changes, clearing neither marks the collection changed nor raises
-        /// HasChanged.
-        /// </summary>
         public void Clear()
         {
             lock (mSyncRoot)
@@ -208,6 +203,8 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
 
                 mDataItems.Clear();
             }
+
+            UpdateIndicies();
         }
 
         public bool Contains(T item)

@@ -391,10 +391,9 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
                                     throw new XmlException(string.Format("Table \"{0}\" of shared memory region node #{1} is missing all required attributes.",tableType,sharedMemoryRegionElementNumber));
                                 }
 
-                                // ArraySize must be present and must parse as an integer that is
-                                // not negative. Anything else stops the whole load with an
-                                // exception.
-                                if (string.IsNullOrEmpty(reader.GetAttribute("ArraySize")) || !int.TryParse(reader.GetAttribute("ArraySize"), out newArraySize) || newArraySize < 0)
+                                // ArraySize must be present and must parse as an integer greater
+                                // than 0. Anything else stops the whole load with an exception.
+                                if (string.IsNullOrEmpty(reader.GetAttribute("ArraySize")) || !int.TryParse(reader.GetAttribute("ArraySize"), out newArraySize) || newArraySize <= 0)
                                 {
                                     throw new XmlException(string.Format("Table \"{0}\" of shared memory region node #{1} contains a child node with a missing or invalid ArraySize attribute.  The ArraySize attribute is required to be a scalar integer strictly greater than 0.", tableType, sharedMemoryRegionElementNumber));
                                 }

@@ -9,8 +9,8 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
     /// <summary>
     /// Computes a layout that packs each data type into 8-byte pages, in a fixed order: Boolean,
     /// UInt8, Int8, UInt16, Int16, UInt32, Int32, Float32, Timer, String. Each type's first page is
-    /// the page after the previous type's last page, so moving or inserting a type shifts every
-    /// page after it.
+    /// the page after the last page of the nearest earlier type with items, so moving or inserting
+    /// a type shifts every page after it.
     /// </summary>
     public static class SharedMemoryRegionExtensions
     {
@@ -88,14 +88,39 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
 
         public static int GetSharedMemoryRegionTotalNumberOfPages(this SharedMemoryRegionViewModel sharedMemoryRegion)
         {
-            // Strings are the last type in the chain, so the last string page stands for the whole
-            // region. A value of -1 means there are no strings and is reported as 0.
-            int page = GetStringMaximumPage(sharedMemoryRegion);
-            if (page < 0)
+            // The page after the last used page is the number of pages, and 0 for a region with
+            // no items.
+            return sharedMemoryRegion.GetPageAfter(SharedMemoryRegionTableType.String);
+        }
+
+        /// <summary>
+        /// Returns the page after the last page used by the types from Boolean through lastType, or
+        /// 0 when none of them has items. An empty type takes no page, so it is skipped.
+        /// </summary>
+        private static int GetPageAfter(this SharedMemoryRegionViewModel sharedMemoryRegion, SharedMemoryRegionTableType lastType)
+        {
+            Func<int>[] maximumPages =
             {
-                return 0;
+                sharedMemoryRegion.GetBooleanMaximumPage,
+                sharedMemoryRegion.GetUInt8MaximumPage,
+                sharedMemoryRegion.GetInt8MaximumPage,
+                sharedMemoryRegion.GetUInt16MaximumPage,
+                sharedMemoryRegion.GetInt16MaximumPage,
+                sharedMemoryRegion.GetUInt32MaximumPage,
+                sharedMemoryRegion.GetInt32MaximumPage,
+                sharedMemoryRegion.GetFloat32MaximumPage,
+                sharedMemoryRegion.GetTimerMaximumPage,
+                sharedMemoryRegion.GetStringMaximumPage
+            };
+            for (int type = (int)lastType; type >= 0; type--)
+            {
+                int page = maximumPages[type]();
+                if (page >= 0)
+                {
+                    return page + 1;
+                }
             }
-            return page;
+            return 0;
         }
 
         /// <summary>
@@ -151,9 +176,9 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
         {
             if (sharedMemoryRegion.UInt8Count > 0)
             {
-                // Page numbers chain from the previous type's maximum page. Every Minimum and
-                // Maximum method returns -1 when its type has no items.
-                return sharedMemoryRegion.GetBooleanMaximumPage() + 1;
+                // Page numbers chain from the last page of the nearest earlier type with items.
+                // Every Minimum and Maximum method returns -1 when its type has no items.
+                return sharedMemoryRegion.GetPageAfter(SharedMemoryRegionTableType.Boolean);
             }
             return -1;
         }
@@ -184,7 +209,7 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
         {
             if (sharedMemoryRegion.Int8Count > 0)
             {
-                return sharedMemoryRegion.GetUInt8MaximumPage() + 1;
+                return sharedMemoryRegion.GetPageAfter(SharedMemoryRegionTableType.UInt8);
             }
             return -1;
         }
@@ -211,7 +236,7 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
         {
             if (sharedMemoryRegion.UInt16Count > 0)
             {
-                return sharedMemoryRegion.GetInt8MaximumPage() + 1;
+                return sharedMemoryRegion.GetPageAfter(SharedMemoryRegionTableType.Int8);
             }
             return -1;
         }
@@ -242,7 +267,7 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
         {
             if (sharedMemoryRegion.Int16Count > 0)
             {
-                return sharedMemoryRegion.GetUInt16MaximumPage() + 1;
+                return sharedMemoryRegion.GetPageAfter(SharedMemoryRegionTableType.UInt16);
             }
             return -1;
         }
@@ -269,7 +294,7 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
         {
             if (sharedMemoryRegion.UInt32Count > 0)
             {
-                return sharedMemoryRegion.GetInt16MaximumPage() + 1;
+                return sharedMemoryRegion.GetPageAfter(SharedMemoryRegionTableType.Int16);
             }
             return -1;
         }
@@ -298,7 +323,7 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
         {
             if (sharedMemoryRegion.Int32Count > 0)
             {
-                return sharedMemoryRegion.GetUInt32MaximumPage() + 1;
+                return sharedMemoryRegion.GetPageAfter(SharedMemoryRegionTableType.UInt32);
             }
             return -1;
         }
@@ -325,7 +350,7 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
         {
             if (sharedMemoryRegion.Float32Count > 0)
             {
-                return sharedMemoryRegion.GetInt32MaximumPage() + 1;
+                return sharedMemoryRegion.GetPageAfter(SharedMemoryRegionTableType.Int32);
             }
             return -1;
         }
@@ -352,7 +377,7 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
         {
             if (sharedMemoryRegion.TimerCount > 0)
             {
-                return sharedMemoryRegion.GetFloat32MaximumPage() + 1;
+                return sharedMemoryRegion.GetPageAfter(SharedMemoryRegionTableType.Float32);
             }
             return -1;
         }
@@ -381,7 +406,7 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
         {
             if (sharedMemoryRegion.StringCount > 0)
             {
-                return sharedMemoryRegion.GetTimerMaximumPage() + 1;
+                return sharedMemoryRegion.GetPageAfter(SharedMemoryRegionTableType.Timer);
             }
             return -1;
         }
@@ -498,7 +523,7 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
                     }
                     writer.WriteLine("% Table Index: {0}", item.Index);
                     writer.WriteLine("% Bit Position: {0} ({1} bits)", item.BitPosition, item.BitLength);
-                    writer.WriteLine("if ( strcmp(name, '{0}') )", item.Name);
+                    writer.WriteLine("if ( strcmp(name, '{0}') )", (item.Name ?? string.Empty).Replace("'", "''"));
                     writer.WriteLine("\tif nargin == 1");
                     // A single element gets a scalar index. An array gets the range Index through
                     // Index + ArraySize - 1. For example, Index 5 with size 3 gives 5:7.
@@ -516,8 +541,8 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
                     writer.WriteLine("\t\tindices = index;");
                     writer.WriteLine("\tend");
                     // The name, table type and description are placed inside single-quoted MATLAB
-                    // strings as they are.
-                    writer.WriteLine("\tresult = struct('Name', '{0}', 'Indices', indices, 'Table', '{1}', 'Description', '{2}');", item.Name, item.TableType, item.Description ?? string.Empty);
+                    // strings, where a quote is written twice.
+                    writer.WriteLine("\tresult = struct('Name', '{0}', 'Indices', indices, 'Table', '{1}', 'Description', '{2}');", (item.Name ?? string.Empty).Replace("'", "''"), item.TableType, (item.Description ?? string.Empty).Replace("'", "''"));
                     writer.WriteLine("\treturn;");
                     writer.WriteLine("end");
                 }

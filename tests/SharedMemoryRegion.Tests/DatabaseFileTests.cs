@@ -57,13 +57,13 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion.Tests
             SharedMemoryRegionDatabase database = TestFiles.Load(TestFiles.Region("RegionNumber=\"127\" VersionNumber=\"FF\"",
                 "<Table Type=\"Double\"/>" +
                 "<Table Type=\"Double\"></Table>" +
-                "<Table Type=\"Int8\"><Item ArraySize=\"0\" Name=\" \"/><Item ArraySize=\"2\"/></Table>" +
+                "<Table Type=\"Int8\"><Item ArraySize=\"1\" Name=\" \"/><Item ArraySize=\"2\"/></Table>" +
                 "<Table Type=\"Int8\"><Item ArraySize=\"1\"/></Table>"));
 
             SharedMemoryRegionViewModel region = database.Single();
             Assert.Equal(127, region.RegionNumber);
             Assert.Equal(new[] { "Int8_1", "Int8_2", "Int8_1" }, region.Int8Items.Select(x => x.Name));
-            Assert.Equal(new[] { 0, 0, 2 }, region.Int8Items.Select(x => x.Index));
+            Assert.Equal(new[] { 0, 1, 3 }, region.Int8Items.Select(x => x.Index));
         }
 
         [Fact]

@@ -60,7 +60,7 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion.Tests
                 region.GetStringOverheadBytes()
             });
             Assert.Equal(28.875, region.GetSharedMemoryRegionOverheadBytes());
-            Assert.Equal(75, region.GetSharedMemoryRegionTotalNumberOfPages());
+            Assert.Equal(76, region.GetSharedMemoryRegionTotalNumberOfPages());
         }
 
         [Fact]
@@ -73,6 +73,19 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion.Tests
             Assert.Equal(-1, region.GetStringMaximumPage());
             Assert.Equal(0, region.GetSharedMemoryRegionOverheadBytes());
             Assert.Equal(0, region.GetSharedMemoryRegionTotalNumberOfPages());
+        }
+
+        [Fact]
+        public void EmptyTypesTakeNoPage()
+        {
+            SharedMemoryRegionViewModel region = new SharedMemoryRegionViewModel(2);
+            region.Add(new SharedMemoryRegionBooleanDataItem(0, 1, "B"));
+            region.Add(new SharedMemoryRegionInt8DataItem(0, 1, "I8"));
+            region.Add(new SharedMemoryRegionTimerDataItem(0, 1, "T"));
+
+            Assert.Equal(1, region.GetInt8MinimumPage());
+            Assert.Equal(2, region.GetTimerMinimumPage());
+            Assert.Equal(3, region.GetSharedMemoryRegionTotalNumberOfPages());
         }
 
         [Fact]

@@ -73,6 +73,7 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion.Tests
         {
             SharedMemoryRegionViewModel region = TestFiles.Load(TestFiles.TwoRegions).First();
             string fileName = Path.Combine(TestFiles.NewFolder(), "Region3.m");
+            region.Add(new SharedMemoryRegionStringDataItem(0, 1, "IT'S", "Don't"));
 
             region.ExportToMatDatabase(fileName);
 
@@ -86,7 +87,9 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion.Tests
             Assert.Contains("\t\tindices = 0;", lines);
             Assert.Contains("% On", lines);
             Assert.Contains("\tresult = struct('Name', 'ENABLE', 'Indices', indices, 'Table', 'Boolean', 'Description', 'On');", lines);
-            Assert.Equal(4, lines.Count(x => x == "\treturn;"));
+            Assert.Contains("if ( strcmp(name, 'IT''S') )", lines);
+            Assert.Contains("\tresult = struct('Name', 'IT''S', 'Indices', indices, 'Table', 'String', 'Description', 'Don''t');", lines);
+            Assert.Equal(5, lines.Count(x => x == "\treturn;"));
             Assert.Equal(new[] { "error('Unrecognized name %s in database', name);", "end" }, lines.Skip(lines.Length - 2));
         }
     }
