@@ -371,9 +371,9 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
                     //Read the Item nodes of this table
                     if (!reader.IsEmptyElement)
                     {
-                        // Items are read until the first node that is not an Item start element,
-                        // normally the Table end tag. The break below returns control to the outer
-                        // loop, which then continues with the next Table.
+                        // Items are read until the first node that is neither an Item start nor an
+                        // Item end tag, normally the Table end tag. The break below returns control
+                        // to the outer loop, which then continues with the next Table.
                         while (reader.Read())
                         {
                             if (reader.IsStartElement("Item"))
@@ -470,7 +470,7 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
                                         sharedMemoryRegionElementNumber));
                                 }
                             }
-                            else
+                            else if (reader.NodeType != XmlNodeType.EndElement || reader.Name != "Item")
                             {
                                 // Leaving the item loop here does not end the region. The outer
                                 // while keeps reading, so any later Table elements in the same

@@ -57,7 +57,7 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion.Tests
             SharedMemoryRegionDatabase database = TestFiles.Load(TestFiles.Region("RegionNumber=\"127\" VersionNumber=\"FF\"",
                 "<Table Type=\"Double\"/>" +
                 "<Table Type=\"Double\"></Table>" +
-                "<Table Type=\"Int8\"><Item ArraySize=\"1\" Name=\" \"/><Item ArraySize=\"2\"/></Table>" +
+                "<Table Type=\"Int8\"><Item ArraySize=\"1\" Name=\" \"></Item><Item ArraySize=\"2\"/></Table>" +
                 "<Table Type=\"Int8\"><Item ArraySize=\"1\"/></Table>"));
 
             SharedMemoryRegionViewModel region = database.Single();
