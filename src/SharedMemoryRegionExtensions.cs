@@ -523,7 +523,9 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
                     }
                     writer.WriteLine("% Table Index: {0}", item.Index);
                     writer.WriteLine("% Bit Position: {0} ({1} bits)", item.BitPosition, item.BitLength);
-                    writer.WriteLine("if ( strcmp(name, '{0}') )", (item.Name ?? string.Empty).Replace("'", "''"));
+                    // Inside a single-quoted MATLAB string a quote is written twice.
+                    string quotedName = (item.Name ?? string.Empty).Replace("'", "''");
+                    writer.WriteLine("if ( strcmp(name, '{0}') )", quotedName);
                     writer.WriteLine("\tif nargin == 1");
                     // A single element gets a scalar index. An array gets the range Index through
                     // Index + ArraySize - 1. For example, Index 5 with size 3 gives 5:7.
@@ -541,8 +543,8 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
                     writer.WriteLine("\t\tindices = index;");
                     writer.WriteLine("\tend");
                     // The name, table type and description are placed inside single-quoted MATLAB
-                    // strings, where a quote is written twice.
-                    writer.WriteLine("\tresult = struct('Name', '{0}', 'Indices', indices, 'Table', '{1}', 'Description', '{2}');", (item.Name ?? string.Empty).Replace("'", "''"), item.TableType, (item.Description ?? string.Empty).Replace("'", "''"));
+                    // strings.
+                    writer.WriteLine("\tresult = struct('Name', '{0}', 'Indices', indices, 'Table', '{1}', 'Description', '{2}');", quotedName, item.TableType, (item.Description ?? string.Empty).Replace("'", "''"));
                     writer.WriteLine("\treturn;");
                     writer.WriteLine("end");
                 }
