@@ -308,14 +308,14 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
             // non-numeric and out-of-range values all raise the same exception.
             if (string.IsNullOrWhiteSpace(reader.GetAttribute("RegionNumber")) 
                 || !int.TryParse(reader.GetAttribute("RegionNumber"), out regionNumber) 
-                || regionNumber < 0 
-                || regionNumber > 127)
+                || regionNumber < SharedMemoryRegionViewModel.MINIMUM_REGION_NUMBER 
+                || regionNumber > SharedMemoryRegionViewModel.MAXIMUM_REGION_NUMBER)
             {
                 throw new XmlException(string.Format("Invalid region number attribute \"{0}\" of shared memory region node #{1}. The region number must be an integer value between {2} and {3} inclusive.", 
                     reader.GetAttribute("RegionNumber"), 
                     sharedMemoryRegionElementNumber, 
-                    0, 
-                    127));
+                    SharedMemoryRegionViewModel.MINIMUM_REGION_NUMBER, 
+                    SharedMemoryRegionViewModel.MAXIMUM_REGION_NUMBER));
             }
 
             // The version number is tried as decimal first and only then as hexadecimal. "10"
