@@ -350,17 +350,10 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
                     //Count items in this table
                     int itemCount = 0;
 
-                    // A Table with a missing or empty Type attribute is rejected before any of its
-                    // items are read.
-                    if (string.IsNullOrEmpty(reader.GetAttribute("Type")))
-                    {
-                        throw new XmlException(string.Format("Invalid or missing Type attribute \"{0}\" in Table child element of shared memory region node #{1}. Only Boolean, UInt8, Int8, UInt16, Int16, UInt32, Int32, Float32, Timer, and String types are allowed.",
-                            reader.GetAttribute("Type"),
-                            sharedMemoryRegionElementNumber));
-                    }
-
                     string tableType = reader.GetAttribute("Type");
 
+                    // A Table with a missing or empty Type attribute is rejected before any of its
+                    // items are read.
                     if (string.IsNullOrEmpty(tableType))
                     {
                         throw new XmlException(string.Format("Invalid or missing Type attribute \"{0}\" in Table child element of shared memory region node #{1}. Only Boolean, UInt8, Int8, UInt16, Int16, UInt32, Int32, Float32, Timer, and String types are allowed.",
