@@ -139,7 +139,7 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
         {
             get
             {
-                return mBooleanItems as IEnumerable<SharedMemoryRegionBooleanDataItem>;
+                return mBooleanItems;
             }
         }
 
@@ -147,7 +147,7 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
         {
             get
             {
-                return mUInt8Items as IEnumerable<SharedMemoryRegionUInt8DataItem>;
+                return mUInt8Items;
             }
         }
 
@@ -155,7 +155,7 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
         {
             get
             {
-                return mInt8Items as IEnumerable<SharedMemoryRegionInt8DataItem>;
+                return mInt8Items;
             }
         }
 
@@ -163,7 +163,7 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
         {
             get
             {
-                return mUInt16Items as IEnumerable<SharedMemoryRegionUInt16DataItem>;
+                return mUInt16Items;
             }
         }
 
@@ -171,7 +171,7 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
         {
             get
             {
-                return mInt16Items as IEnumerable<SharedMemoryRegionInt16DataItem>;
+                return mInt16Items;
             }
         }
 
@@ -179,7 +179,7 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
         {
             get
             {
-                return mUInt32Items as IEnumerable<SharedMemoryRegionUInt32DataItem>;
+                return mUInt32Items;
             }
         }
 
@@ -187,7 +187,7 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
         {
             get
             {
-                return mInt32Items as IEnumerable<SharedMemoryRegionInt32DataItem>;
+                return mInt32Items;
             }
         }
 
@@ -195,7 +195,7 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
         {
             get
             {
-                return mFloat32Items as IEnumerable<SharedMemoryRegionFloat32DataItem>;
+                return mFloat32Items;
             }
         }
 
@@ -203,7 +203,7 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
         {
             get
             {
-                return mTimerItems as IEnumerable<SharedMemoryRegionTimerDataItem>;
+                return mTimerItems;
             }
         }
 
@@ -211,7 +211,7 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
         {
             get
             {
-                return mStringItems as IEnumerable<SharedMemoryRegionStringDataItem>;
+                return mStringItems;
             }
         }
 
@@ -892,34 +892,34 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
             switch (type)
             {
                 case SharedMemoryRegionTableType.Boolean:
-                    return mBooleanItems as IEnumerable<SharedMemoryRegionDataItem>;
+                    return mBooleanItems;
 
                 case SharedMemoryRegionTableType.UInt8:
-                    return mUInt8Items as IEnumerable<SharedMemoryRegionDataItem>;
+                    return mUInt8Items;
 
                 case SharedMemoryRegionTableType.Int8:
-                    return mInt8Items as IEnumerable<SharedMemoryRegionDataItem>;
+                    return mInt8Items;
 
                 case SharedMemoryRegionTableType.UInt16:
-                    return mUInt16Items as IEnumerable<SharedMemoryRegionDataItem>;
+                    return mUInt16Items;
 
                 case SharedMemoryRegionTableType.Int16:
-                    return mInt16Items as IEnumerable<SharedMemoryRegionDataItem>;
+                    return mInt16Items;
 
                 case SharedMemoryRegionTableType.UInt32:
-                    return mUInt32Items as IEnumerable<SharedMemoryRegionDataItem>;
+                    return mUInt32Items;
 
                 case SharedMemoryRegionTableType.Int32:
-                    return mInt32Items as IEnumerable<SharedMemoryRegionDataItem>;
+                    return mInt32Items;
 
                 case SharedMemoryRegionTableType.Float32:
-                    return mFloat32Items as IEnumerable<SharedMemoryRegionDataItem>;
+                    return mFloat32Items;
 
                 case SharedMemoryRegionTableType.Timer:
-                    return mTimerItems as IEnumerable<SharedMemoryRegionDataItem>;
+                    return mTimerItems;
 
                 default:
-                    return mStringItems as IEnumerable<SharedMemoryRegionDataItem>;
+                    return mStringItems;
             }
         }
         
