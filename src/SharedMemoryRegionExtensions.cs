@@ -200,7 +200,7 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
             {
                 // For example, 9 UInt8 items fill 1 byte of the second page, which leaves 8 - 1 =
                 // 7 bytes of padding.
-                return ((UInt8ItemsPerPage - (sharedMemoryRegion.UInt8Count % UInt8ItemsPerPage)) / 1d);
+                return (UInt8ItemsPerPage - (sharedMemoryRegion.UInt8Count % UInt8ItemsPerPage));
             }
             return 0;
         }
@@ -227,7 +227,7 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
         {
 			if (sharedMemoryRegion.Int8Count > 0 && (sharedMemoryRegion.Int8Count % Int8ItemsPerPage) != 0)
 			{
-				return ((Int8ItemsPerPage - (sharedMemoryRegion.Int8Count % Int8ItemsPerPage)) / 1d);
+				return (Int8ItemsPerPage - (sharedMemoryRegion.Int8Count % Int8ItemsPerPage));
 			}
 			return 0;
         }
@@ -258,7 +258,7 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
 			{
 				// For example, 5 UInt16 items leave 10 % 8 = 2 bytes used in the last page, so the
 				// padding is 6 bytes.
-				return ((BytesPerPage - ((sharedMemoryRegion.UInt16Count * 2) % BytesPerPage)) / 1d);
+				return (BytesPerPage - ((sharedMemoryRegion.UInt16Count * 2) % BytesPerPage));
 			}
 			return 0;
         }
@@ -285,7 +285,7 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
         {
 			if (sharedMemoryRegion.Int16Count > 0 && ((sharedMemoryRegion.Int16Count * 2) % BytesPerPage) != 0)
 			{
-				return ((BytesPerPage - ((sharedMemoryRegion.Int16Count * 2) % BytesPerPage)) / 1d);
+				return (BytesPerPage - ((sharedMemoryRegion.Int16Count * 2) % BytesPerPage));
 			}
 			return 0;
         }
@@ -314,7 +314,7 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
         {
 			if (sharedMemoryRegion.UInt32Count > 0 && ((sharedMemoryRegion.UInt32Count * 4) % BytesPerPage) != 0)
 			{
-				return ((BytesPerPage - ((sharedMemoryRegion.UInt32Count * 4) % BytesPerPage)) / 1d);
+				return (BytesPerPage - ((sharedMemoryRegion.UInt32Count * 4) % BytesPerPage));
 			}
 			return 0;
         }
@@ -341,7 +341,7 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
         {
 			if (sharedMemoryRegion.Int32Count > 0 && ((sharedMemoryRegion.Int32Count * 4) % BytesPerPage) != 0)
 			{
-				return ((BytesPerPage - ((sharedMemoryRegion.Int32Count * 4) % BytesPerPage)) / 1d);
+				return (BytesPerPage - ((sharedMemoryRegion.Int32Count * 4) % BytesPerPage));
 			}
 			return 0;
         }
@@ -368,7 +368,7 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
         {
             if (sharedMemoryRegion.Float32Count > 0 && ((sharedMemoryRegion.Float32Count * 4) % BytesPerPage) != 0)
 			{
-				return ((BytesPerPage - ((sharedMemoryRegion.Float32Count * 4) % BytesPerPage)) / 1d);
+				return (BytesPerPage - ((sharedMemoryRegion.Float32Count * 4) % BytesPerPage));
 			}
 			return 0;
         }
@@ -397,7 +397,7 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
         {
 			if (sharedMemoryRegion.TimerCount > 0 && ((sharedMemoryRegion.TimerCount * 8) % BytesPerPage) != 0)
 			{
-				return ((BytesPerPage - ((sharedMemoryRegion.TimerCount * 8) % BytesPerPage)) / 1d);
+				return (BytesPerPage - ((sharedMemoryRegion.TimerCount * 8) % BytesPerPage));
 			}
 			return 0;
         }
@@ -426,7 +426,7 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
         {
 			if (sharedMemoryRegion.StringCount > 0 && ((sharedMemoryRegion.StringCount * (CharsPerLine + 2)) % BytesPerPage) != 0)
 			{
-				return ((BytesPerPage - ((sharedMemoryRegion.StringCount * (CharsPerLine + 2)) % BytesPerPage)) / 1d);
+				return (BytesPerPage - ((sharedMemoryRegion.StringCount * (CharsPerLine + 2)) % BytesPerPage));
 			}
 			return 0;
         }
