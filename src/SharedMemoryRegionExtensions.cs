@@ -14,10 +14,10 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
     /// </summary>
     public static class SharedMemoryRegionExtensions
     {
-        const int CompactPageSizeBytes = 8;
+        const int CompactPageSizeBytes = SharedMemoryRegionViewModel.PAGE_SIZE;
         const int BooleanBitsPerPage = CompactPageSizeBytes * 8;
-		const int UInt8ItemsPerPage = CompactPageSizeBytes / 1;
-		const int Int8ItemsPerPage = CompactPageSizeBytes / 1;
+		const int UInt8ItemsPerPage = CompactPageSizeBytes / SharedMemoryRegionViewModel.UINT8_SIZE_OF;
+		const int Int8ItemsPerPage = CompactPageSizeBytes / SharedMemoryRegionViewModel.INT8_SIZE_OF;
 		/// <summary>
 		/// A string slot takes CharsPerLine + 2 bytes, which is 40 bytes. This matches the 40-byte
 		/// factor in GetSharedMemoryRegionSizeInBytes.
@@ -75,14 +75,14 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
             sizeInBytes += (int)Math.Ceiling(sharedMemoryRegion.BooleanItems.Sum(x => x.ArraySize) / 8d);
             sizeInBytes += sharedMemoryRegion.UInt8Items.Sum(x => x.ArraySize);
             sizeInBytes += sharedMemoryRegion.Int8Items.Sum(x => x.ArraySize);
-            sizeInBytes += sharedMemoryRegion.UInt16Items.Sum(x => x.ArraySize) * 2;
-            sizeInBytes += sharedMemoryRegion.Int16Items.Sum(x => x.ArraySize) * 2;
-            sizeInBytes += sharedMemoryRegion.UInt32Items.Sum(x => x.ArraySize) * 4;
-            sizeInBytes += sharedMemoryRegion.Int32Items.Sum(x => x.ArraySize) * 4;
-            sizeInBytes += sharedMemoryRegion.Float32Items.Sum(x => x.ArraySize) * 4;
-            sizeInBytes += sharedMemoryRegion.TimerItems.Sum(x => x.ArraySize) * 8;
+            sizeInBytes += sharedMemoryRegion.UInt16Items.Sum(x => x.ArraySize) * SharedMemoryRegionViewModel.UINT16_SIZE_OF;
+            sizeInBytes += sharedMemoryRegion.Int16Items.Sum(x => x.ArraySize) * SharedMemoryRegionViewModel.INT16_SIZE_OF;
+            sizeInBytes += sharedMemoryRegion.UInt32Items.Sum(x => x.ArraySize) * SharedMemoryRegionViewModel.UINT32_SIZE_OF;
+            sizeInBytes += sharedMemoryRegion.Int32Items.Sum(x => x.ArraySize) * SharedMemoryRegionViewModel.INT32_SIZE_OF;
+            sizeInBytes += sharedMemoryRegion.Float32Items.Sum(x => x.ArraySize) * SharedMemoryRegionViewModel.FLOAT32_SIZE_OF;
+            sizeInBytes += sharedMemoryRegion.TimerItems.Sum(x => x.ArraySize) * SharedMemoryRegionViewModel.TIMER_SIZE_OF;
             // Each string element takes 40 bytes, the same as CharsPerLine + 2.
-            sizeInBytes += sharedMemoryRegion.StringItems.Sum(x => x.ArraySize) * 40;
+            sizeInBytes += sharedMemoryRegion.StringItems.Sum(x => x.ArraySize) * SharedMemoryRegionViewModel.STRING_SIZE_OF;
             return sizeInBytes;
         }
 
@@ -247,18 +247,18 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
             {
                 // Each UInt16 takes 2 bytes. For example, 5 items use 10 bytes, so ceil(10 / 8) =
                 // 2 pages and the last page is min + 1.
-                return sharedMemoryRegion.GetUInt16MinimumPage() + ((int)(Math.Ceiling((sharedMemoryRegion.UInt16Count * 2) / (double)BytesPerPage) - 1));
+                return sharedMemoryRegion.GetUInt16MinimumPage() + ((int)(Math.Ceiling((sharedMemoryRegion.UInt16Count * SharedMemoryRegionViewModel.UINT16_SIZE_OF) / (double)BytesPerPage) - 1));
             }
             return -1;
         }
 
         public static double GetUInt16OverheadBytes(this SharedMemoryRegionViewModel sharedMemoryRegion)
         {
-			if (sharedMemoryRegion.UInt16Count > 0 && ((sharedMemoryRegion.UInt16Count * 2) % BytesPerPage) != 0)
+			if (sharedMemoryRegion.UInt16Count > 0 && ((sharedMemoryRegion.UInt16Count * SharedMemoryRegionViewModel.UINT16_SIZE_OF) % BytesPerPage) != 0)
 			{
 				// For example, 5 UInt16 items leave 10 % 8 = 2 bytes used in the last page, so the
 				// padding is 6 bytes.
-				return (BytesPerPage - ((sharedMemoryRegion.UInt16Count * 2) % BytesPerPage));
+				return (BytesPerPage - ((sharedMemoryRegion.UInt16Count * SharedMemoryRegionViewModel.UINT16_SIZE_OF) % BytesPerPage));
 			}
 			return 0;
         }
@@ -276,16 +276,16 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
         {
             if (sharedMemoryRegion.Int16Count > 0)
             {
-                return sharedMemoryRegion.GetInt16MinimumPage() + ((int)(Math.Ceiling((sharedMemoryRegion.Int16Count * 2) / (double)BytesPerPage) - 1));
+                return sharedMemoryRegion.GetInt16MinimumPage() + ((int)(Math.Ceiling((sharedMemoryRegion.Int16Count * SharedMemoryRegionViewModel.INT16_SIZE_OF) / (double)BytesPerPage) - 1));
             }
             return -1;
         }
 
         public static double GetInt16OverheadBytes(this SharedMemoryRegionViewModel sharedMemoryRegion)
         {
-			if (sharedMemoryRegion.Int16Count > 0 && ((sharedMemoryRegion.Int16Count * 2) % BytesPerPage) != 0)
+			if (sharedMemoryRegion.Int16Count > 0 && ((sharedMemoryRegion.Int16Count * SharedMemoryRegionViewModel.INT16_SIZE_OF) % BytesPerPage) != 0)
 			{
-				return (BytesPerPage - ((sharedMemoryRegion.Int16Count * 2) % BytesPerPage));
+				return (BytesPerPage - ((sharedMemoryRegion.Int16Count * SharedMemoryRegionViewModel.INT16_SIZE_OF) % BytesPerPage));
 			}
 			return 0;
         }
@@ -305,16 +305,16 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
             {
                 // Each UInt32 takes 4 bytes. For example, 3 items use 12 bytes, which spans 2
                 // pages with 4 bytes of padding.
-                return sharedMemoryRegion.GetUInt32MinimumPage() + ((int)(Math.Ceiling((sharedMemoryRegion.UInt32Count * 4) / (double)BytesPerPage) - 1));
+                return sharedMemoryRegion.GetUInt32MinimumPage() + ((int)(Math.Ceiling((sharedMemoryRegion.UInt32Count * SharedMemoryRegionViewModel.UINT32_SIZE_OF) / (double)BytesPerPage) - 1));
             }
             return -1;
         }
 
         public static double GetUInt32OverheadBytes(this SharedMemoryRegionViewModel sharedMemoryRegion)
         {
-			if (sharedMemoryRegion.UInt32Count > 0 && ((sharedMemoryRegion.UInt32Count * 4) % BytesPerPage) != 0)
+			if (sharedMemoryRegion.UInt32Count > 0 && ((sharedMemoryRegion.UInt32Count * SharedMemoryRegionViewModel.UINT32_SIZE_OF) % BytesPerPage) != 0)
 			{
-				return (BytesPerPage - ((sharedMemoryRegion.UInt32Count * 4) % BytesPerPage));
+				return (BytesPerPage - ((sharedMemoryRegion.UInt32Count * SharedMemoryRegionViewModel.UINT32_SIZE_OF) % BytesPerPage));
 			}
 			return 0;
         }
@@ -332,16 +332,16 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
         {
             if (sharedMemoryRegion.Int32Count > 0)
             {
-                return sharedMemoryRegion.GetInt32MinimumPage() + ((int)(Math.Ceiling((sharedMemoryRegion.Int32Count * 4) / (double)BytesPerPage) - 1));
+                return sharedMemoryRegion.GetInt32MinimumPage() + ((int)(Math.Ceiling((sharedMemoryRegion.Int32Count * SharedMemoryRegionViewModel.INT32_SIZE_OF) / (double)BytesPerPage) - 1));
             }
             return -1;
         }
 
         public static double GetInt32OverheadBytes(this SharedMemoryRegionViewModel sharedMemoryRegion)
         {
-			if (sharedMemoryRegion.Int32Count > 0 && ((sharedMemoryRegion.Int32Count * 4) % BytesPerPage) != 0)
+			if (sharedMemoryRegion.Int32Count > 0 && ((sharedMemoryRegion.Int32Count * SharedMemoryRegionViewModel.INT32_SIZE_OF) % BytesPerPage) != 0)
 			{
-				return (BytesPerPage - ((sharedMemoryRegion.Int32Count * 4) % BytesPerPage));
+				return (BytesPerPage - ((sharedMemoryRegion.Int32Count * SharedMemoryRegionViewModel.INT32_SIZE_OF) % BytesPerPage));
 			}
 			return 0;
         }
@@ -359,16 +359,16 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
         {
             if (sharedMemoryRegion.Float32Count > 0)
             {
-                return sharedMemoryRegion.GetFloat32MinimumPage() + ((int)(Math.Ceiling((sharedMemoryRegion.Float32Count * 4) / (double)BytesPerPage) - 1));
+                return sharedMemoryRegion.GetFloat32MinimumPage() + ((int)(Math.Ceiling((sharedMemoryRegion.Float32Count * SharedMemoryRegionViewModel.FLOAT32_SIZE_OF) / (double)BytesPerPage) - 1));
             }
             return -1;
         }
 
         public static double GetFloat32OverheadBytes(this SharedMemoryRegionViewModel sharedMemoryRegion)
         {
-            if (sharedMemoryRegion.Float32Count > 0 && ((sharedMemoryRegion.Float32Count * 4) % BytesPerPage) != 0)
+            if (sharedMemoryRegion.Float32Count > 0 && ((sharedMemoryRegion.Float32Count * SharedMemoryRegionViewModel.FLOAT32_SIZE_OF) % BytesPerPage) != 0)
 			{
-				return (BytesPerPage - ((sharedMemoryRegion.Float32Count * 4) % BytesPerPage));
+				return (BytesPerPage - ((sharedMemoryRegion.Float32Count * SharedMemoryRegionViewModel.FLOAT32_SIZE_OF) % BytesPerPage));
 			}
 			return 0;
         }
@@ -388,16 +388,16 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
             {
                 // A timer is 8 bytes, which is exactly one page. Timers therefore never leave
                 // padding.
-                return sharedMemoryRegion.GetTimerMinimumPage() + ((int)(Math.Ceiling((sharedMemoryRegion.TimerCount * 8) / (double)BytesPerPage) - 1));
+                return sharedMemoryRegion.GetTimerMinimumPage() + ((int)(Math.Ceiling((sharedMemoryRegion.TimerCount * SharedMemoryRegionViewModel.TIMER_SIZE_OF) / (double)BytesPerPage) - 1));
             }
             return -1;
         }
 
         public static double GetTimerOverheadBytes(this SharedMemoryRegionViewModel sharedMemoryRegion)
         {
-			if (sharedMemoryRegion.TimerCount > 0 && ((sharedMemoryRegion.TimerCount * 8) % BytesPerPage) != 0)
+			if (sharedMemoryRegion.TimerCount > 0 && ((sharedMemoryRegion.TimerCount * SharedMemoryRegionViewModel.TIMER_SIZE_OF) % BytesPerPage) != 0)
 			{
-				return (BytesPerPage - ((sharedMemoryRegion.TimerCount * 8) % BytesPerPage));
+				return (BytesPerPage - ((sharedMemoryRegion.TimerCount * SharedMemoryRegionViewModel.TIMER_SIZE_OF) % BytesPerPage));
 			}
 			return 0;
         }
