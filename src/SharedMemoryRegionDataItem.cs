@@ -231,7 +231,7 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
         /// </summary>
         public override int StartByte
         {
-            get { return Index * 2; }
+            get { return Index * SharedMemoryRegionViewModel.UINT16_SIZE_OF; }
         }
 
         public override int BitLength
@@ -262,7 +262,7 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
 
         public override int StartByte
         {
-            get { return Index * 2; }
+            get { return Index * SharedMemoryRegionViewModel.INT16_SIZE_OF; }
         }
 
         public override int BitLength
@@ -296,7 +296,7 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
         /// </summary>
         public override int StartByte
         {
-            get { return Index * 4; }
+            get { return Index * SharedMemoryRegionViewModel.UINT32_SIZE_OF; }
         }
 
         public override int BitLength
@@ -327,7 +327,7 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
 
         public override int StartByte
         {
-            get { return Index * 4; }
+            get { return Index * SharedMemoryRegionViewModel.INT32_SIZE_OF; }
         }
 
         public override int BitLength
@@ -358,7 +358,7 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
 
         public override int StartByte
         {
-            get { return Index * 4; }
+            get { return Index * SharedMemoryRegionViewModel.FLOAT32_SIZE_OF; }
         }
 
         public override int BitLength
@@ -393,7 +393,7 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
         /// </summary>
         public override int StartByte
         {
-            get { return Index * 8; }
+            get { return Index * SharedMemoryRegionViewModel.TIMER_SIZE_OF; }
         }
 
         public override int BitLength
@@ -427,7 +427,7 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
         /// </summary>
         public override int StartByte
         {
-            get { return Index * 40; }
+            get { return Index * SharedMemoryRegionViewModel.STRING_SIZE_OF; }
         }
 
         public override int BitLength
