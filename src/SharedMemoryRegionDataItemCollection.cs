@@ -63,16 +63,16 @@ namespace LannoNo.Simulink.Blocksets.SharedMemoryRegion
             UpdateIndicies();
         }
 
-        public void AddRange(IEnumerable<T> collections)
+        public void AddRange(IEnumerable<T> items)
         {
             lock (mSyncRoot)
             {
                 // The sequence is enumerated twice, here and in AddRange, so it must yield the
                 // same items both times.
-                foreach (T item in collections)
+                foreach (T item in items)
                     item.DataChanged += OnDataChanged;
 
-                mDataItems.AddRange(collections);
+                mDataItems.AddRange(items);
             }
 
             UpdateIndicies();
